@@ -35,13 +35,19 @@ internal static class ProgressRecordText
     /// </summary>
     internal static string Get(int index)
     {
+        // An unlisted language such as "tr" gets the English strings.
+        return (Text.TryGetValue(Language(), out var values) ? values : Text["en"])[index];
+    }
+    /// <summary>
+    /// The table key for the current localization code, shared with CardUsageText.
+    /// </summary>
+    internal static string Language()
+    {
         // A null code is treated as English, and underscores become hyphens, so "zh_TW" becomes
         // "zh-tw".
         string language = (LocalizationManager.CurrentLanguageCode ?? "en").ToLowerInvariant().Replace('_', '-');
         // Taiwan, Hong Kong and Hant codes share the traditional Chinese entry. Any other code is
         // cut to its first part, so "pt-BR" becomes "pt" and "zh-CN" becomes "zh".
-        language = language.StartsWith("zh-tw") || language.StartsWith("zh-hk") || language.StartsWith("zh-hant") ? "zh-hant" : language.Split('-')[0];
-        // An unlisted language such as "tr" gets the English strings.
-        return (Text.TryGetValue(language, out var values) ? values : Text["en"])[index];
+        return language.StartsWith("zh-tw") || language.StartsWith("zh-hk") || language.StartsWith("zh-hant") ? "zh-hant" : language.Split('-')[0];
     }
 }
