@@ -52,7 +52,7 @@ namespace ShinyShoe
 
     public static class InputManager
     {
-        public enum Controls { Confirm, Cancel }
+        public enum Controls { Confirm }
     }
 }
 

@@ -96,7 +96,6 @@ namespace UnityEngine
         public MonoBehaviour() => live.Add(this);
         internal void Send(string message) => GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes)?.Invoke(this, null);
         public void StartCoroutine(string methodName) => Start(methodName, (IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null));
-        public void StartCoroutine(IEnumerator routine) => Start(null, routine);
         /// <summary>
         /// Disposes each stopped enumerator, so its finally blocks run.
         /// </summary>
