@@ -187,6 +187,8 @@ public sealed class ProgressRecordPanel : MonoBehaviour
         height = grid.rect.height;
         Refresh();
     }
+    // Closing the section stops its coroutines without running DuringAnimation's finally block.
+    private void OnDisable() => Animating = false;
     internal IGameUIComponent DefaultControl()
     {
         return buttons.Count > 0 && buttons[0].button.isActiveAndEnabled ? buttons[0].button : null;
@@ -289,7 +291,8 @@ public sealed class ProgressRecordPanel : MonoBehaviour
     }
     /// <summary>
     /// Wraps the grid's animation, putting each row's flag layout back first. The finally block
-    /// clears Animating and refreshes even if the wrapped animation is stopped or throws.
+    /// clears Animating and refreshes even if the wrapped animation throws; OnDisable clears it
+    /// when closing the section stops the animation.
     /// </summary>
     internal IEnumerator DuringAnimation(IEnumerator original)
     {

@@ -57,7 +57,16 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public void SetActive(bool value) => active = value;
+        /// <summary>
+        /// As in the engine, deactivating stops the coroutines of each behaviour it hides and sends
+        /// that behaviour OnDisable.
+        /// </summary>
+        public void SetActive(bool value)
+        {
+            MonoBehaviour[] hidden = value ? Array.Empty<MonoBehaviour>() : transform.GetComponentsInChildren<MonoBehaviour>().Where(behaviour => behaviour.isActiveAndEnabled).ToArray();
+            active = value;
+            foreach (MonoBehaviour behaviour in hidden) { behaviour.routines.Clear(); behaviour.Send("OnDisable"); }
+        }
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         private Component AddComponent(Type type)
@@ -92,21 +101,15 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal static readonly List<MonoBehaviour> live = new();
-        private readonly List<Routine> routines = new();
+        internal readonly List<Routine> routines = new();
         public MonoBehaviour() => live.Add(this);
         internal void Send(string message) => GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes)?.Invoke(this, null);
         public void StartCoroutine(string methodName) => Start(methodName, (IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null));
         /// <summary>
-        /// Disposes each stopped enumerator, so its finally blocks run.
+        /// As in the engine, a stopped enumerator is dropped without being disposed, so its finally
+        /// blocks don't run.
         /// </summary>
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Routine routine in routines.Where(routine => routine.name == methodName).ToArray())
-            {
-                routines.Remove(routine);
-                foreach (IEnumerator step in routine.stack) (step as IDisposable)?.Dispose();
-            }
-        }
+        public void StopCoroutine(string methodName) => routines.RemoveAll(routine => routine.name == methodName);
         private void Start(string name, IEnumerator routine)
         {
             var entry = new Routine { name = name };
@@ -135,7 +138,7 @@ namespace UnityEngine
             }
             return false;
         }
-        private sealed class Routine
+        internal sealed class Routine
         {
             internal string name;
             internal readonly Stack<IEnumerator> stack = new();

@@ -193,16 +193,19 @@ public sealed class JobTests : IDisposable
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void ChangeAnimationRestoresTheFlagsAndHoldsTheStripUntilItEnds(bool stopped)
+    public void ChangeAnimationRestoresTheFlagsAndHoldsTheStripUntilItEnds(bool closed)
     {
         Open(false, Mixed);
         page.StartCoroutine("AnimateChangesCoroutine");
         Assert.All(Flags(Row()), flag => Assert.Equal(1f, Scale(flag)));
         Click(FilterButton);
         Assert.Equal("All", Caption(FilterButton));
-        if (stopped) page.StopCoroutine("AnimateChangesCoroutine");
+        // Closing the section stops the animation; reopening it refreshes the page.
+        if (closed) { page.gameObject.SetActive(false); page.gameObject.SetActive(true); page.RefreshPage(); }
         else for (int frame = 0; frame < 3; frame++) Frame();
         Assert.All(Flags(Row()), flag => Assert.Equal(.9f, Scale(flag)));
+        Click(FilterButton);
+        Assert.Equal("Missing", Caption(FilterButton));
     }
 
     [Theory]
