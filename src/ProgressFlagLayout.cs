@@ -10,9 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using HarmonyLib;
 using ShinyShoe;
-using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace mt2_custom_clan_ui_fixes.Plugin;

@@ -3,13 +3,6 @@
  * flags start, which flags pass the filter, and how large a grid fits.
  */
 using System;
-using System.Linq;
-using HarmonyLib;
-using ShinyShoe;
-using TMPro;
-using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 namespace mt2_custom_clan_ui_fixes.Plugin;
 

@@ -4,15 +4,10 @@
  * is attached, all three run unchanged.
  */
 using System.Collections;
-using System.Collections.Generic;
 using System.Reflection;
 using HarmonyLib;
 using ShinyShoe;
 using ShinyShoe.SyncData;
-using TMPro;
-using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 namespace mt2_custom_clan_ui_fixes.Plugin;
 

@@ -15,7 +15,6 @@ using ShinyShoe;
 using ShinyShoe.Loading;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace mt2_custom_clan_ui_fixes.Plugin;
