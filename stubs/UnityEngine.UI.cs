@@ -1,26 +1,19 @@
 /*
- * Stand-in for the engine's UI library (UnityEngine.UI and UnityEngine.EventSystems): the
- * components the plug-in and the stand-in game use, holding their settings and drawing nothing.
+ * Stand-in for the engine's UI library (UnityEngine.UI): the components the plug-in and the
+ * stand-in game use, holding their settings and drawing nothing.
  */
-namespace UnityEngine.EventSystems
-{
-    public class UIBehaviour : MonoBehaviour { }
-}
-
 namespace UnityEngine.UI
 {
-    using UnityEngine.EventSystems;
-
-    public class LayoutGroup : UIBehaviour { }
+    public class LayoutGroup : MonoBehaviour { }
 
     public class HorizontalLayoutGroup : LayoutGroup { }
 
-    public class LayoutElement : UIBehaviour
+    public class LayoutElement : MonoBehaviour
     {
         public bool ignoreLayout;
     }
 
-    public class Graphic : UIBehaviour
+    public class Graphic : MonoBehaviour
     {
         public Color color;
         public bool raycastTarget = true;
