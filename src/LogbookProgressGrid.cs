@@ -15,7 +15,7 @@ internal static class LogbookProgressGrid {
     internal static bool Enabled = true, WidenSections = true;
     internal static float FlagSpacing = 8f, FlagOffsetX;
     /// <summary>
-    /// These belong to parts of the larger program: they are bound and reported, nothing more.
+    /// These serve the mod's other fixes: here they are only bound and reported.
     /// </summary>
     internal static int Columns, RowsPerPage;
     internal static string Layout = "Auto";
